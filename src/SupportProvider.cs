@@ -230,13 +230,12 @@ namespace Vector.CANalyzer.SupportProvider
             // from scratch instead of appending a second copy.
             mHWReportAdded = false;
             mSupportTreeItems.Clear();
+            mInternalSupportTreeItems.Clear();
 
             AddProductFiles(openReport);
             AddConfigFiles();
             AddDumpFiles(openReport);
             AddLoggingFiles();
-            // The internal list is not cleared here, so each collection appends another
-            // support-info entry to it.
             AddInternalFiles();
         }
 
