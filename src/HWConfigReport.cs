@@ -103,7 +103,8 @@ namespace Vector.CANalyzer.SupportProvider
             // The bare name is used, so Windows resolves the executable through its search path,
             // not canconfExePath.
             vcanconfProcess.StartInfo.FileName = cCANConf;
-            vcanconfProcess.StartInfo.Arguments = "-genConfReport:" + ReportFilePath;
+            // Quoted, so that a path with spaces reaches the tool as one argument.
+            vcanconfProcess.StartInfo.Arguments = "-genConfReport:\"" + ReportFilePath + "\"";
 
             // Exited is only raised when EnableRaisingEvents is set before Start.
             vcanconfProcess.EnableRaisingEvents = true;
@@ -135,6 +136,7 @@ namespace Vector.CANalyzer.SupportProvider
       {
         ReportCreated.Invoke(sender, new EventArgs());
       }
+      ((Process)sender).Dispose();
     }
   }
 }

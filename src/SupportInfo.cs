@@ -290,6 +290,12 @@ namespace Vector.CANalyzer.SupportProvider
     /// </summary>
     private String RebaseRootFolder(String newRootFolder, String filePath)
     {
+      // A path already below the new folder was rebased by an earlier open and stays as it is.
+      if (filePath.StartsWith(newRootFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                              StringComparison.OrdinalIgnoreCase))
+      {
+        return filePath;
+      }
       // Leading separators are stripped first so that a rooted path without a drive is treated as
       // relative and not returned unchanged by Path.Combine.
       while (filePath.StartsWith(Path.DirectorySeparatorChar.ToString()))

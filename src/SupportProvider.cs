@@ -162,6 +162,7 @@ namespace Vector.CANalyzer.SupportProvider
 
                 AssertionDialog assertionDlg = new AssertionDialog(optFile, lineNo, CountryCode);
                 DialogResult res = assertionDlg.ShowDialog();
+                assertionDlg.Dispose();
 
                 // Cancelling the assertion dialog returns false, which aborts showing the support
                 // form; other reasons skip the dialog and always proceed.

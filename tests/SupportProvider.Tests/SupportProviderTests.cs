@@ -139,6 +139,8 @@ namespace Vector.CANalyzer.SupportProvider.Tests
 
       Assert.False(provider.OpenSupportReport(NewFolder(), SupportReason.UserRequest, DateTime.Now));
       Assert.True(provider.OpenSupportReport(supportDir, SupportReason.UserRequest, DateTime.Now));
+      // A second open finds the paths already rewritten and keeps them.
+      Assert.True(provider.OpenSupportReport(supportDir, SupportReason.UserRequest, DateTime.Now));
 
       Assert.Equal(new[] { Path.Combine(supportDir, "can.ini"), Path.Combine(supportDir, "CANoeCANalyzer_MoreInfo.txt") },
         Files(Group(provider.SupportTreeItems, "System information")));
@@ -156,7 +158,7 @@ namespace Vector.CANalyzer.SupportProvider.Tests
       var provider = new SupportProvider();
       var added = new ManualResetEventSlim();
       provider.SupportTreeItemsAdded += (sender, e) => added.Set();
-      string supportDir = NewFolder();
+      string supportDir = Directory.CreateDirectory(Path.Combine(NewFolder(), "support report")).FullName;
 
       Assert.True(provider.CreateSupportReport(supportDir, SupportReason.UserRequest, DateTime.Now));
 
