@@ -108,15 +108,15 @@ namespace Vector.CANalyzer.SupportProvider
         // product info
         String canoeVersion;
         Boolean canoe = FindCANoeVersion(out canoeVersion);
-        String canalyzerVerion;
-        Boolean canalyzer = FindCANalyzerVersion(out canalyzerVerion);
+        String canalyzerVersion;
+        Boolean canalyzer = FindCANalyzerVersion(out canalyzerVersion);
 
         // Both found gives for example "CANoe 9.0 / CANalyzer 9.0"; none found gives "-".
-        if (canoe && (canalyzer != false))
+        if (canoe && canalyzer)
         {
           supportInfo.ProductInfo = "CANoe " + canoeVersion +
                                     " / " +
-                                    "CANalyzer " + canalyzerVerion;
+                                    "CANalyzer " + canalyzerVersion;
         }
         else if (canoe)
         {
@@ -124,7 +124,7 @@ namespace Vector.CANalyzer.SupportProvider
         }
         else if (canalyzer)
         {
-          supportInfo.ProductInfo = "CANalyzer " + canalyzerVerion;
+          supportInfo.ProductInfo = "CANalyzer " + canalyzerVersion;
         }
         else
         {
@@ -345,14 +345,14 @@ namespace Vector.CANalyzer.SupportProvider
       }
       ErrorFiles = errorFiles;
 
-      List<String> configFiles = new List<String>();
-      foreach (String configFile in LoggingFiles)
+      List<String> loggingFiles = new List<String>();
+      foreach (String loggingFile in LoggingFiles)
       {
-        configFiles.Add(RebaseRootFolder(supportDir, configFile));
+        loggingFiles.Add(RebaseRootFolder(supportDir, loggingFile));
       }
-      LoggingFiles = configFiles;
+      LoggingFiles = loggingFiles;
 
-      configFiles = new List<String>();
+      List<String> configFiles = new List<String>();
       foreach (String configFile in ConfigurationFiles)
       {
         configFiles.Add(RebaseRootFolder(supportDir, configFile));
@@ -362,14 +362,14 @@ namespace Vector.CANalyzer.SupportProvider
 
     private static Boolean FindCANoeVersion(out String version)
     {
-      version = GetAssemblyVersion(Path.Combine(VCustomIni.ExeFolder, "CANoe64.exe"));
+      version = GetFileVersion(Path.Combine(VCustomIni.ExeFolder, "CANoe64.exe"));
 
       return !String.IsNullOrEmpty(version);
     }
 
     private static Boolean FindCANalyzerVersion(out String version)
     {
-      version = GetAssemblyVersion(Path.Combine(VCustomIni.ExeFolder, "CANw64.exe"));
+      version = GetFileVersion(Path.Combine(VCustomIni.ExeFolder, "CANw64.exe"));
 
       return !String.IsNullOrEmpty(version);
     }
@@ -380,22 +380,22 @@ namespace Vector.CANalyzer.SupportProvider
 
       // Order is CANoe, CANalyzer, then beginner configuration; ConfigurationFiles sorts them
       // again on read.
-      String canalyzerConfig = CANIni.LastCANoeConfig;
-      if (!String.IsNullOrEmpty(canalyzerConfig))
+      String lastConfig = CANIni.LastCANoeConfig;
+      if (!String.IsNullOrEmpty(lastConfig))
       {
-        files.Add(canalyzerConfig);
+        files.Add(lastConfig);
       }
 
-      canalyzerConfig = CANIni.LastCANalyzerConfig;
-      if (!String.IsNullOrEmpty(canalyzerConfig))
+      lastConfig = CANIni.LastCANalyzerConfig;
+      if (!String.IsNullOrEmpty(lastConfig))
       {
-        files.Add(canalyzerConfig);
+        files.Add(lastConfig);
       }
 
-      canalyzerConfig = CANIni.LastCANalyzerBeginnerConfig;
-      if (!String.IsNullOrEmpty(canalyzerConfig))
+      lastConfig = CANIni.LastCANalyzerBeginnerConfig;
+      if (!String.IsNullOrEmpty(lastConfig))
       {
-        files.Add(canalyzerConfig);
+        files.Add(lastConfig);
       }
 
       return files;
@@ -470,7 +470,7 @@ namespace Vector.CANalyzer.SupportProvider
     /// <summary>
     /// Returns the file version string, or empty when the file is missing or unreadable.
     /// </summary>
-    internal static String GetAssemblyVersion(String path)
+    internal static String GetFileVersion(String path)
     {
       String version = String.Empty;
       try
