@@ -176,13 +176,13 @@ namespace Vector.CANalyzer.SupportProvider
         {
             mSupportTime = supportTime;
             SupportInfo supportInfo = SupportInfo.Open(supportDir);
-            HWConfigReport HWConfigReport = HWConfigReport.OpenReport(supportDir);
+            HWConfigReport hwConfigReport = HWConfigReport.OpenReport(supportDir);
             // Both the support info and the hardware report must be readable, otherwise nothing is
             // assigned and the tree is left as it was.
-            if (supportInfo == null || HWConfigReport == null)
+            if (supportInfo == null || hwConfigReport == null)
                 return false;
             SupportInfoReport = supportInfo;
-            HWReport = HWConfigReport;
+            HWReport = hwConfigReport;
            
             // Collect the required support files
             CollectSupportFiles(true);
@@ -355,13 +355,7 @@ namespace Vector.CANalyzer.SupportProvider
                 if (String.IsNullOrEmpty(filename))
                     return null;
 
-                FileInfo fileInfo = new FileInfo(filename);
-                // The FileInfo constructor either throws or returns an object, so this check never
-                // fires; bad paths end in the catch and yield null.
-                if (fileInfo == null)
-                    return null;
-
-                return new ReportFileItem(fileInfo, isChecked, canCheck, considerPathInZip);
+                return new ReportFileItem(new FileInfo(filename), isChecked, canCheck, considerPathInZip);
             }
             catch (Exception)
             {
@@ -590,12 +584,12 @@ namespace Vector.CANalyzer.SupportProvider
             {
                 if (mHWReport != null)
                 {
-                    mHWReport.ReportCreated -= HWConfigReportGenerator_ReportCreated;
+                    mHWReport.ReportCreated -= HWReport_ReportCreated;
                 }
                 mHWReport = value;
                 if (mHWReport != null)
                 {
-                    mHWReport.ReportCreated += HWConfigReportGenerator_ReportCreated;
+                    mHWReport.ReportCreated += HWReport_ReportCreated;
                 }
             }
         }
@@ -608,7 +602,7 @@ namespace Vector.CANalyzer.SupportProvider
         /// Raised by the hardware report, possibly after the tree was already built. Exceptions
         /// from subscribers are swallowed so they never reach the report.
         /// </summary>
-        private void HWConfigReportGenerator_ReportCreated(object sender, EventArgs e)
+        private void HWReport_ReportCreated(object sender, EventArgs e)
         {
             try
             {
