@@ -27,7 +27,7 @@ namespace Vector.CANalyzer.SupportProvider
       }
     }    
 
-    private void mPanel_Paint(object sender, PaintEventArgs e)
+    private void mBorderPanel_Paint(object sender, PaintEventArgs e)
     {
       try
       {

@@ -68,7 +68,7 @@ namespace Vector.CANalyzer.SupportProvider
       this.mBorderPanel.Controls.Add(this.mLblVersion);
       resources.ApplyResources(this.mBorderPanel, "mBorderPanel");
       this.mBorderPanel.Name = "mBorderPanel";
-      this.mBorderPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.mPanel_Paint);
+      this.mBorderPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.mBorderPanel_Paint);
       // 
       // mLinkLabelOnlineAssistant
       // 
@@ -79,7 +79,7 @@ namespace Vector.CANalyzer.SupportProvider
       // 
       // mPicError
       // 
-      this.mPicError.Image = ((System.Drawing.Image)(Vector.CANalyzer.SupportProvider.Properties.Resources.error));
+      this.mPicError.Image = Vector.CANalyzer.SupportProvider.Properties.Resources.error;
       resources.ApplyResources(this.mPicError, "mPicError");
       this.mPicError.Name = "mPicError";
       this.mPicError.TabStop = false;
